@@ -1,5 +1,6 @@
-using System.Media;
+using System;
 using System.IO;
+using System.Windows.Controls;
 
 namespace MHFSCV
 {
@@ -7,7 +8,7 @@ namespace MHFSCV
     /// Plays the ringtone WAV at most once per ringtoneInterval seconds, using a one-shot timer to
     /// allow the next play.
     /// </summary>
-    public class SoundManager
+    public class MediaManager
     {
         private ConfigManager configManager;
 
@@ -15,11 +16,12 @@ namespace MHFSCV
 
         private System.Timers.Timer systemTimer;
 
-        private System.Media.SoundPlayer player;
+        private MediaElement mediaElement;
 
-        public SoundManager(ConfigManager _configManager)
+        public MediaManager(ConfigManager _configManager, MediaElement _mediaElement)
         {
             this.configManager = _configManager;
+            this.mediaElement = _mediaElement;
 
             // Starts true so the first call always plays.
             this.ringtoneFlag = true;
@@ -78,7 +80,7 @@ namespace MHFSCV
             }
 
             // プレーヤオブジェクトが出来ていた場合はストップさせる
-            if (player != null){
+            if (mediaElement.Source != null){
                 this.stopSound();
             }
 
@@ -91,22 +93,20 @@ namespace MHFSCV
             }
 
 
-            // Play is asynchronous and loads the file at that point; ringtoneVolume is not applied
-            // here.
-            player = new System.Media.SoundPlayer(configManager.ringtoneFile);
-            player.Play();
+            // LoadedBehavior is Manual, so the file plays only on Play, at ringtoneVolume (0 to 1).
+            mediaElement.Source = new Uri(Path.GetFullPath(configManager.ringtoneFile));
+            mediaElement.Volume = configManager.ringtoneVolume;
+            mediaElement.Play();
         }
 
         /// <summary>
-        /// Safe to call more than once; does nothing when no player exists.
+        /// Safe to call more than once; does nothing when no file has been played.
         /// </summary>
         public void stopSound()
         {
-            if (player != null)
+            if (mediaElement.Source != null)
             {
-                player.Stop();
-                player.Dispose();
-                player = null;
+                mediaElement.Stop();
             }
         }
     }
