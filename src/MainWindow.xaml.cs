@@ -676,17 +676,7 @@ namespace MHFSCV
                                         {
 
                                             //着信時の処理
-                                            try
-                                            {
-                                                // The sound plays on the UI thread through the
-                                                // dispatcher. This call only queues it, so playback
-                                                // errors raised later are not caught here.
-                                                RingtoneSoundPlayDispatcher();
-                                        }
-                                            catch (MessageException e)
-                                            {
-                                                setSystmMessage(e.Message);
-                                            }
+                                            RingtoneSoundPlayDispatcher();
 
                                         }
                                     }
@@ -940,7 +930,14 @@ namespace MHFSCV
         /// </summary>
         private void RingtoneSoundPlay()
         {
-            soundManager.playSound();
+            try
+            {
+                soundManager.playSound();
+            }
+            catch (MessageException e)
+            {
+                setSystmMessage(e.Message);
+            }
         }
 
 
