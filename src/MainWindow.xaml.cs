@@ -484,6 +484,11 @@ namespace MHFSCV
 
                                 //発言元の名前と発言を抽出
                                 int countFill = secondLine.IndexOf(" > ", StringComparison.Ordinal);
+                                if (countFill < 0)
+                                {
+                                    //名前の区切りがない行は発言ではない
+                                    continue;
+                                }
                                 logName = secondLine.Substring(0, countFill).TrimEnd(' ');
                                 logMessage = secondLine.Substring(countFill + 3).Trim(' ');
 
