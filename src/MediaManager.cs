@@ -55,8 +55,7 @@ namespace MHFSCV
             }
 
             this.ringtoneFlag = false;
-            // A negative interval passes the nonzero check in playSound, and Interval rejects
-            // values that are not positive.
+            // playSound calls this only for a positive interval, the only values Interval accepts.
             this.systemTimer.Interval = (this.configManager.ringtoneInterval * 1000);
 
             this.systemTimer.Start();
@@ -72,7 +71,7 @@ namespace MHFSCV
             }
 
             // 着信音間隔が設定されている場合、タイマーを起動
-            if (this.configManager.ringtoneInterval != 0)
+            if (this.configManager.ringtoneInterval > 0)
             {
                 // The timer starts before the file check, so a missing file still blocks plays for
                 // the interval.
