@@ -47,6 +47,8 @@ namespace MHFSCV
             // 名前を更新
             this.configManager.mynames = this.textBoxMyNames.Text;
 
+            // Set on save when the folder differs, whether it was typed or picked in the dialog.
+            this.chengeTargetFolder = this.configManager.targetFolder != this.textBoxChatLogFolder.Text;
             this.configManager.targetFolder = this.textBoxChatLogFolder.Text;
             this.configManager.ringtoneFile = this.textBoxRingtoneFile.Text;
             int ringtoneInterval;
@@ -91,11 +93,6 @@ namespace MHFSCV
             {
                 //選択されたフォルダを表示する
                 this.textBoxChatLogFolder.Text = fbd.SelectedPath;
-
-                // Set only when the dialog is confirmed; typing a path into the box does not set
-                // it.
-                this.chengeTargetFolder = true;
-
             }
         }
 
