@@ -31,9 +31,10 @@ namespace MHFSCV
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Setting Text here fires textBoxMyNames_TextChanged, so chengeMyNames is already true
-            // once the window has loaded, even if the user never edits the name.
+            // Setting Text here fires textBoxMyNames_TextChanged, so chengeMyNames is cleared again
+            // and only the user's edits set it.
             textBoxMyNames.Text = this.configManager.mynames;
+            this.chengeMyNames = false;
             textBoxChatLogFolder.Text = this.configManager.targetFolder;
             textBoxRingtoneFile.Text = this.configManager.ringtoneFile;
             textBoxRingtoneInterval.Text = configManager.ringtoneInterval.ToString();
