@@ -1685,7 +1685,9 @@ namespace MHFSCV
             }
 
             //ちゃんと登録されているかどうか
-            if (panel.Children.Count != 0)
+            // The and/or and protect labels are always added, so an entry with a key has more
+            // than two children.
+            if (panel.Children.Count > 2)
             {
                 keyInfo.Child = panel;
                 wrapPanelKeyword.Children.Add(keyInfo);
