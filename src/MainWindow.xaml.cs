@@ -824,9 +824,9 @@ namespace MHFSCV
             //監視フォルダの変更時は再取得を行う
             if (settingWindow.chengeTargetFolder)
             {
-                //監視メッセージ
-                setSystmMessage("チャットログファイルのリロードを行います");
-                resetMHFLogManage();
+                // The reload button's handler posts the same message, and it shows an error that
+                // resetMHFLogManage rethrows and closes, instead of leaving it uncaught.
+                btnReload_Click(sender, e);
             }
 
             //自分の名前初期設定
