@@ -24,6 +24,8 @@ namespace MHFSCV
         public MediaManager soundManager;
         //ログファイル管理
         public MHFLogManage mhfLogManage;
+        //ログファイル管理の差し替えとログ解析の排他
+        private Object mhfLogManageLock = new Object();
         //コンフィグマネージャ
         public ConfigManager configManager;
 
@@ -216,45 +218,49 @@ namespace MHFSCV
             try
             {
 
-                //初期化
-                this.logFileExist = false;
-
-                //例外かリターンで抜ける
-
-                try
+                // The swap waits for the worker thread's pass over the current manager's lines.
+                lock (mhfLogManageLock)
                 {
+                    //初期化
+                    this.logFileExist = false;
 
-                    //対象フォルダチェック
-                    if (configManager.targetFolder == null || configManager.targetFolder.Length == 0)
+                    //例外かリターンで抜ける
+
+                    try
                     {
-                        // A MessageException is reported as a system message and leaves
-                        // logFileExist false. The worker thread then keeps retrying the reload.
-                        throw new MessageException("チャットログフォルダが設定されていません");
+
+                        //対象フォルダチェック
+                        if (configManager.targetFolder == null || configManager.targetFolder.Length == 0)
+                        {
+                            // A MessageException is reported as a system message and leaves
+                            // logFileExist false. The worker thread then keeps retrying the reload.
+                            throw new MessageException("チャットログフォルダが設定されていません");
+                        }
+
+                        //対象ファイル取得
+                        String targetFilepath = LogFileAccess.GetTargetFilePath(configManager.targetFolder, configManager.targetPattern);
+                        this.targetFilepath = targetFilepath;
+
+                        //チャットログ管理クラスの再作成
+                        MHFLogManage newLogManage = new MHFLogManage();          
+                        // A new manager reads the file from the start. It replaces the current one
+                        // only after the read succeeds, so a failed reload leaves the old manager in
+                        // place.
+                        newLogManage.targetAllLines = LogFileAccess.GetTargetFileAllLines(targetFilepath, newLogManage);
+                        mhfLogManage = newLogManage;
+
+                        //ファイル存在フラグを立てる
+                        this.logFileExist = true;
+
+                        //監視メッセージ
+                        setSystmMessage("対象のファイルを補足しました");
+
                     }
-
-                    //対象ファイル取得
-                    String targetFilepath = LogFileAccess.GetTargetFilePath(configManager.targetFolder, configManager.targetPattern);
-                    this.targetFilepath = targetFilepath;
-
-                    //チャットログ管理クラスの再作成
-                    MHFLogManage newLogManage = new MHFLogManage();          
-                    // A new manager reads the file from the start. It replaces the current one
-                    // only after the read succeeds, so a failed reload leaves the old manager in
-                    // place.
-                    newLogManage.targetAllLines = LogFileAccess.GetTargetFileAllLines(targetFilepath, newLogManage);
-                    mhfLogManage = newLogManage;
-
-                    //ファイル存在フラグを立てる
-                    this.logFileExist = true;
-
-                    //監視メッセージ
-                    setSystmMessage("対象のファイルを補足しました");
-
-                }
-                catch (MessageException e)
-                {
-                    setSystmMessage(e.Message);
-                    return;
+                    catch (MessageException e)
+                    {
+                        setSystmMessage(e.Message);
+                        return;
+                    }
                 }
 
 
@@ -367,346 +373,351 @@ namespace MHFSCV
                         }
                     }
 
-                    //最終更新日
-                    DateTime checkLastWriteTime = System.IO.File.GetLastWriteTime(this.targetFilepath);
-                    if (mhfLogManage.targetFiledate != checkLastWriteTime)
+                    // The manager and the file path stay the same for the whole pass: a reload
+                    // from the UI thread waits until the pass ends.
+                    lock (mhfLogManageLock)
                     {
-
-                        //最終更新日の更新
-                        mhfLogManage.targetFiledate = checkLastWriteTime;
-
-                        //チャットログ管理のチェック
-                        checkMHFLogManage();
-                        if (!this.logFileExist)
-                        {
-                            continue;
-                        }
-
-                        //すべての行が空
-                        if (mhfLogManage.targetAllLines.Count == 0)
-                        {
-                            continue;
-                        }
-
-                        //個別行の処理
-                        for (int i = 0; i < mhfLogManage.targetAllLines.Count; i++)
+                        //最終更新日
+                        DateTime checkLastWriteTime = System.IO.File.GetLastWriteTime(this.targetFilepath);
+                        if (mhfLogManage.targetFiledate != checkLastWriteTime)
                         {
 
-                            //変数の初期化
-                            String logId = "";
-                            String logName = "";
-                            String logMessage = "";
-                            String logDateStr = "";
-                            int logType = 0;
-                            Boolean myMessage = false;
+                            //最終更新日の更新
+                            mhfLogManage.targetFiledate = checkLastWriteTime;
 
-                            //個別行を取得
-                            String oneLine = mhfLogManage.targetAllLines[i];
-                            // A header line must begin with 【 and end with 】. The length test
-                            // comes first, so Substring is never called on an empty line. Any line
-                            // that fails the test is skipped without pairing.
-                            if (oneLine.Length <= 0 || string.Compare("【", oneLine.Substring(0, 1)) != 0 || string.Compare("】", oneLine.Substring(oneLine.Length - 1, 1)) != 0)
+                            //チャットログ管理のチェック
+                            checkMHFLogManage();
+                            if (!this.logFileExist)
                             {
                                 continue;
                             }
 
-                            //ログ情報から発言源、時間、ログの種類を取得
-                            logId = oneLine.Substring(4, 6);
-                            logDateStr = oneLine.Substring(11, 19);
-                            // The channel markers are tested in the order A, F, G, Q, P, and the
-                            // first one found decides the type. So a line holding two markers
-                            // takes the earlier type in this chain. A line with none becomes type
-                            // 5. The numbers 0 to 5 map to typeA, typeF, typeG, typeQ, typeP and
-                            // typeW in every switch below.
-                            int logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_A, StringComparison.Ordinal);
-                            if (logTypeCountFill >= 0)
+                            //すべての行が空
+                            if (mhfLogManage.targetAllLines.Count == 0)
                             {
-                                logType = 0;
+                                continue;
                             }
-                            else
+
+                            //個別行の処理
+                            for (int i = 0; i < mhfLogManage.targetAllLines.Count; i++)
                             {
-                                logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_F, StringComparison.Ordinal);
+
+                                //変数の初期化
+                                String logId = "";
+                                String logName = "";
+                                String logMessage = "";
+                                String logDateStr = "";
+                                int logType = 0;
+                                Boolean myMessage = false;
+
+                                //個別行を取得
+                                String oneLine = mhfLogManage.targetAllLines[i];
+                                // A header line must begin with 【 and end with 】. The length test
+                                // comes first, so Substring is never called on an empty line. Any line
+                                // that fails the test is skipped without pairing.
+                                if (oneLine.Length <= 0 || string.Compare("【", oneLine.Substring(0, 1)) != 0 || string.Compare("】", oneLine.Substring(oneLine.Length - 1, 1)) != 0)
+                                {
+                                    continue;
+                                }
+
+                                //ログ情報から発言源、時間、ログの種類を取得
+                                logId = oneLine.Substring(4, 6);
+                                logDateStr = oneLine.Substring(11, 19);
+                                // The channel markers are tested in the order A, F, G, Q, P, and the
+                                // first one found decides the type. So a line holding two markers
+                                // takes the earlier type in this chain. A line with none becomes type
+                                // 5. The numbers 0 to 5 map to typeA, typeF, typeG, typeQ, typeP and
+                                // typeW in every switch below.
+                                int logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_A, StringComparison.Ordinal);
                                 if (logTypeCountFill >= 0)
                                 {
-                                    logType = 1;
+                                    logType = 0;
                                 }
                                 else
                                 {
-                                    logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_G, StringComparison.Ordinal);
+                                    logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_F, StringComparison.Ordinal);
                                     if (logTypeCountFill >= 0)
                                     {
-                                        logType = 2;
+                                        logType = 1;
                                     }
                                     else
                                     {
-                                        logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_Q, StringComparison.Ordinal);
+                                        logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_G, StringComparison.Ordinal);
                                         if (logTypeCountFill >= 0)
                                         {
-                                            logType = 3;
+                                            logType = 2;
                                         }
                                         else
                                         {
-                                            logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_P, StringComparison.Ordinal);
+                                            logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_Q, StringComparison.Ordinal);
                                             if (logTypeCountFill >= 0)
                                             {
-                                                logType = 4;
+                                                logType = 3;
                                             }
                                             else
                                             {
-                                                logType = 5;
+                                                logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_P, StringComparison.Ordinal);
+                                                if (logTypeCountFill >= 0)
+                                                {
+                                                    logType = 4;
+                                                }
+                                                else
+                                                {
+                                                    logType = 5;
+                                                }
                                             }
                                         }
                                     }
                                 }
-                            }
 
 
-                            //メッセージは次の行なのでインクリメント
-                            if (i + 1 >= mhfLogManage.targetAllLines.Count)
-                            {
-                                continue;
-                            }
-                            // The next line is consumed even if it turns out to be another header.
-                            // That header is then skipped, not parsed.
-                            i++;
-
-                            //次の行を取得
-                            String secondLine = mhfLogManage.targetAllLines[i];
-                            if (secondLine.Length <= 0 || string.Compare("【", secondLine.Substring(0, 1)) != 0 || string.Compare("】", secondLine.Substring(secondLine.Length - 1, 1)) != 0)
-                            {
-                                //メッセージと判定
-                                int logOneByteChar = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(secondLine);
-                                if (logOneByteChar < 16)
+                                //メッセージは次の行なのでインクリメント
+                                if (i + 1 >= mhfLogManage.targetAllLines.Count)
                                 {
-                                    //最小単位が16byte
                                     continue;
                                 }
+                                // The next line is consumed even if it turns out to be another header.
+                                // That header is then skipped, not parsed.
+                                i++;
 
-                                //発言元の名前と発言を抽出
-                                int countFill = secondLine.IndexOf(" > ", StringComparison.Ordinal);
-                                if (countFill < 0)
+                                //次の行を取得
+                                String secondLine = mhfLogManage.targetAllLines[i];
+                                if (secondLine.Length <= 0 || string.Compare("【", secondLine.Substring(0, 1)) != 0 || string.Compare("】", secondLine.Substring(secondLine.Length - 1, 1)) != 0)
                                 {
-                                    //名前の区切りがない行は発言ではない
-                                    continue;
-                                }
-                                logName = secondLine.Substring(0, countFill).TrimEnd(' ');
-                                logMessage = secondLine.Substring(countFill + 3).Trim(' ');
-
-                                //自分のコメントかチェックする
-                                for (int j = 0; j < mynameArray.Length; j++)
-                                {
-                                    if (logName == mynameArray[j])
+                                    //メッセージと判定
+                                    int logOneByteChar = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(secondLine);
+                                    if (logOneByteChar < 16)
                                     {
-                                        myMessage = true;
+                                        //最小単位が16byte
+                                        continue;
                                     }
-                                }
 
-                                //ログ情報クラス作成
-                                LogInfo logInfo = new LogInfo();
-                                logInfo.id = logId;
-                                logInfo.name = logName;
-                                logInfo.message = logMessage;
-                                logInfo.date = System.DateTime.Parse(logDateStr);
-                                logInfo.type = logType;
+                                    //発言元の名前と発言を抽出
+                                    int countFill = secondLine.IndexOf(" > ", StringComparison.Ordinal);
+                                    if (countFill < 0)
+                                    {
+                                        //名前の区切りがない行は発言ではない
+                                        continue;
+                                    }
+                                    logName = secondLine.Substring(0, countFill).TrimEnd(' ');
+                                    logMessage = secondLine.Substring(countFill + 3).Trim(' ');
 
-                                //追加リストのチェック
-                                Boolean listTypeResult = false;
-                                // Whether the channel alone qualifies the line for the list. This
-                                // depends only on the add checkboxes, not on the speaker.
-                                switch (logType)
-                                {
-                                    case 0:
-                                        listTypeResult = listChatState.typeA;
-                                        break;
-                                    case 1:
-                                        listTypeResult = listChatState.typeF;
-                                        break;
-                                    case 2:
-                                        listTypeResult = listChatState.typeG;
-                                        break;
-                                    case 3:
-                                        listTypeResult = listChatState.typeQ;
-                                        break;
-                                    case 4:
-                                        listTypeResult = listChatState.typeP;
-                                        break;
-                                    case 5:
-                                        listTypeResult = listChatState.typeW;
-                                        break;
-                                    default:
-                                        listTypeResult = listChatState.typeA;
-                                        break;
-                                }
+                                    //自分のコメントかチェックする
+                                    for (int j = 0; j < mynameArray.Length; j++)
+                                    {
+                                        if (logName == mynameArray[j])
+                                        {
+                                            myMessage = true;
+                                        }
+                                    }
 
-                                //着信音の状態初期化
-                                Boolean ringtoneTypeRusult = false;
-                                Boolean keyResult = false;
-                                Boolean protectResult = false;
+                                    //ログ情報クラス作成
+                                    LogInfo logInfo = new LogInfo();
+                                    logInfo.id = logId;
+                                    logInfo.name = logName;
+                                    logInfo.message = logMessage;
+                                    logInfo.date = System.DateTime.Parse(logDateStr);
+                                    logInfo.type = logType;
 
-                                //自分のメッセージではなかったら
-                                if (!myMessage)
-                                {
-
-                                    //着信音のチェック
+                                    //追加リストのチェック
+                                    Boolean listTypeResult = false;
+                                    // Whether the channel alone qualifies the line for the list. This
+                                    // depends only on the add checkboxes, not on the speaker.
                                     switch (logType)
                                     {
                                         case 0:
-                                            ringtoneTypeRusult = listRingState.typeA;
+                                            listTypeResult = listChatState.typeA;
                                             break;
                                         case 1:
-                                            ringtoneTypeRusult = listRingState.typeF;
+                                            listTypeResult = listChatState.typeF;
                                             break;
                                         case 2:
-                                            ringtoneTypeRusult = listRingState.typeG;
+                                            listTypeResult = listChatState.typeG;
                                             break;
                                         case 3:
-                                            ringtoneTypeRusult = listRingState.typeQ;
+                                            listTypeResult = listChatState.typeQ;
                                             break;
                                         case 4:
-                                            ringtoneTypeRusult = listRingState.typeP;
+                                            listTypeResult = listChatState.typeP;
                                             break;
                                         case 5:
-                                            ringtoneTypeRusult = listRingState.typeW;
+                                            listTypeResult = listChatState.typeW;
                                             break;
                                         default:
-                                            ringtoneTypeRusult = listRingState.typeA;
+                                            listTypeResult = listChatState.typeA;
                                             break;
                                     }
 
-                                    //キーワードによるチェック
-                                    if (listChatState.typeK)
+                                    //着信音の状態初期化
+                                    Boolean ringtoneTypeRusult = false;
+                                    Boolean keyResult = false;
+                                    Boolean protectResult = false;
+
+                                    //自分のメッセージではなかったら
+                                    if (!myMessage)
                                     {
 
-                                        //keyInfoListのコピーが危険なので
-                                        List<KeyInfo> copyKeyInfoList;
-
-                                        lock (keyInfoList)
+                                        //着信音のチェック
+                                        switch (logType)
                                         {
-                                            copyKeyInfoList = new List<KeyInfo>(keyInfoList);
+                                            case 0:
+                                                ringtoneTypeRusult = listRingState.typeA;
+                                                break;
+                                            case 1:
+                                                ringtoneTypeRusult = listRingState.typeF;
+                                                break;
+                                            case 2:
+                                                ringtoneTypeRusult = listRingState.typeG;
+                                                break;
+                                            case 3:
+                                                ringtoneTypeRusult = listRingState.typeQ;
+                                                break;
+                                            case 4:
+                                                ringtoneTypeRusult = listRingState.typeP;
+                                                break;
+                                            case 5:
+                                                ringtoneTypeRusult = listRingState.typeW;
+                                                break;
+                                            default:
+                                                ringtoneTypeRusult = listRingState.typeA;
+                                                break;
                                         }
 
-                                        // The keyword entries are tried in order, and the loop
-                                        // stops at the first entry that matches. So protectResult
-                                        // describes that entry. When nothing matches, keyResult
-                                        // ends false, and protectResult is then ignored.
-                                        foreach (KeyInfo keyInfo in copyKeyInfoList)
+                                        //キーワードによるチェック
+                                        if (listChatState.typeK)
                                         {
 
+                                            //keyInfoListのコピーが危険なので
+                                            List<KeyInfo> copyKeyInfoList;
 
-                                            keyResult = false;
-
-
-
-                                            //保護チェック
-                                            protectResult = false;
-                                            if (keyInfo.protectType)
+                                            lock (keyInfoList)
                                             {
-                                                protectResult = true;
+                                                copyKeyInfoList = new List<KeyInfo>(keyInfoList);
                                             }
-                                            else
+
+                                            // The keyword entries are tried in order, and the loop
+                                            // stops at the first entry that matches. So protectResult
+                                            // describes that entry. When nothing matches, keyResult
+                                            // ends false, and protectResult is then ignored.
+                                            foreach (KeyInfo keyInfo in copyKeyInfoList)
                                             {
+
+
+                                                keyResult = false;
+
+
+
+                                                //保護チェック
                                                 protectResult = false;
-                                            }
-
-                                            //+
-                                            foreach (String plusKey in keyInfo.plusList)
-                                            {
-                                                logTypeCountFill = logMessage.IndexOf(plusKey, StringComparison.Ordinal);
-                                                if (logTypeCountFill >= 0)
+                                                if (keyInfo.protectType)
                                                 {
-                                                    keyResult = true;
-                                                    if (keyInfo.checkType)
-                                                    {
-                                                        continue;
-                                                    }
-                                                    break;
+                                                    protectResult = true;
                                                 }
                                                 else
                                                 {
-                                                    keyResult = false;
-                                                    if (keyInfo.checkType)
+                                                    protectResult = false;
+                                                }
+
+                                                //+
+                                                foreach (String plusKey in keyInfo.plusList)
+                                                {
+                                                    logTypeCountFill = logMessage.IndexOf(plusKey, StringComparison.Ordinal);
+                                                    if (logTypeCountFill >= 0)
                                                     {
+                                                        keyResult = true;
+                                                        if (keyInfo.checkType)
+                                                        {
+                                                            continue;
+                                                        }
                                                         break;
                                                     }
-                                                }
-                                            }
-
-                                            //マッチしていて、条件に-があったら
-                                            if (keyResult)
-                                            {
-                                                if (keyInfo.checkType)
-                                                {
-                                                    //-のチェック
-                                                    foreach (String minusKey in keyInfo.minusList)
+                                                    else
                                                     {
-                                                        logTypeCountFill = logMessage.IndexOf(minusKey, StringComparison.Ordinal);
-                                                        if (logTypeCountFill >= 0)
+                                                        keyResult = false;
+                                                        if (keyInfo.checkType)
                                                         {
-                                                            keyResult = false;
                                                             break;
                                                         }
                                                     }
-                                                    if (keyResult)
+                                                }
+
+                                                //マッチしていて、条件に-があったら
+                                                if (keyResult)
+                                                {
+                                                    if (keyInfo.checkType)
+                                                    {
+                                                        //-のチェック
+                                                        foreach (String minusKey in keyInfo.minusList)
+                                                        {
+                                                            logTypeCountFill = logMessage.IndexOf(minusKey, StringComparison.Ordinal);
+                                                            if (logTypeCountFill >= 0)
+                                                            {
+                                                                keyResult = false;
+                                                                break;
+                                                            }
+                                                        }
+                                                        if (keyResult)
+                                                        {
+                                                            break;
+                                                        }
+                                                    }
+                                                    else
                                                     {
                                                         break;
                                                     }
                                                 }
-                                                else
-                                                {
-                                                    break;
-                                                }
+
+                                            }
+
+                                            //キーワードマッチしていて追加条件が有効だったら、着信音条件を満たす
+                                            if (keyResult && listRingState.typeK)
+                                            {
+                                                ringtoneTypeRusult = true;
                                             }
 
                                         }
 
-                                        //キーワードマッチしていて追加条件が有効だったら、着信音条件を満たす
-                                        if (keyResult && listRingState.typeK)
+                                    }
+
+                                    //追加条件を満たしたら
+                                    if (listTypeResult || keyResult)
+                                    {
+
+                                        //着信音のミュート設定
+                                        if (!listRingStateMute)
                                         {
-                                            ringtoneTypeRusult = true;
+                                            //着信音が満たされたら
+                                            if (ringtoneTypeRusult)
+                                            {
+
+                                                //着信時の処理
+                                                RingtoneSoundPlayDispatcher();
+
+                                            }
                                         }
 
-                                    }
-
-                                }
-
-                                //追加条件を満たしたら
-                                if (listTypeResult || keyResult)
-                                {
-
-                                    //着信音のミュート設定
-                                    if (!listRingStateMute)
-                                    {
-                                        //着信音が満たされたら
-                                        if (ringtoneTypeRusult)
+                                        //追加リストのメッセージを追加する
+                                        ListInfo listInfo = new ListInfo();
+                                        listInfo.type = logType;
+                                        listInfo.logInfo = logInfo;
+                                        listInfo.keyResult = keyResult;
+                                        // Protection comes only from a matched keyword entry. Lines
+                                        // listed by channel alone always start unprotected.
+                                        if (keyResult)
                                         {
-
-                                            //着信時の処理
-                                            RingtoneSoundPlayDispatcher();
-
+                                            listInfo.protectResult = protectResult;
                                         }
-                                    }
+                                        // The entry is queued to the UI thread. This worker thread
+                                        // must not touch listStackPanel directly.
+                                        AddListMessageDispatcher(listInfo);
 
-                                    //追加リストのメッセージを追加する
-                                    ListInfo listInfo = new ListInfo();
-                                    listInfo.type = logType;
-                                    listInfo.logInfo = logInfo;
-                                    listInfo.keyResult = keyResult;
-                                    // Protection comes only from a matched keyword entry. Lines
-                                    // listed by channel alone always start unprotected.
-                                    if (keyResult)
-                                    {
-                                        listInfo.protectResult = protectResult;
                                     }
-                                    // The entry is queued to the UI thread. This worker thread
-                                    // must not touch listStackPanel directly.
-                                    AddListMessageDispatcher(listInfo);
 
                                 }
 
                             }
 
                         }
-
                     }
                 }
 
