@@ -30,8 +30,7 @@ namespace MHFSCV
                 // that holds the executable.
                 string configFilepath = Environment.CurrentDirectory + @"\" + CONFIG_FILE_NAME;
 
-                bool exist = File.Exists(configFilepath);
-                if (exist)
+                if (File.Exists(configFilepath))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ConfigManager));
 
@@ -51,8 +50,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.systemFontColorString);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.systemFontColorBrush = sc;
+                    configManager.systemFontColorBrush = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -66,8 +64,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listFontColorStringA);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listFontColorBrushA = sc;
+                    configManager.listFontColorBrushA = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -81,8 +78,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listFontColorStringF);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listFontColorBrushF = sc;
+                    configManager.listFontColorBrushF = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -96,8 +92,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listFontColorStringG);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listFontColorBrushG = sc;
+                    configManager.listFontColorBrushG = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -111,8 +106,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listFontColorStringQ);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listFontColorBrushQ = sc;
+                    configManager.listFontColorBrushQ = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -126,8 +120,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listFontColorStringP);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listFontColorBrushP = sc;
+                    configManager.listFontColorBrushP = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -141,8 +134,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listFontColorStringW);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listFontColorBrushW = sc;
+                    configManager.listFontColorBrushW = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -156,8 +148,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listFontColorStringK);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listFontColorBrushK = sc;
+                    configManager.listFontColorBrushK = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -171,8 +162,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listBGStringDefault);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listBGBrushDefault = sc;
+                    configManager.listBGBrushDefault = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)
@@ -186,8 +176,7 @@ namespace MHFSCV
                     Color c =
                       (Color)ColorConverter.ConvertFromString(
                       configManager.listBGStringFocus);
-                    SolidColorBrush sc = new SolidColorBrush(c);
-                    configManager.listBGBrushFocus = sc;
+                    configManager.listBGBrushFocus = new SolidColorBrush(c);
 
                 }
                 catch (Exception e)

@@ -14,8 +14,7 @@ namespace MHFSCV
         /// </summary>
         public static string GetTargetFilePath(string _folderpath, string _searchPattern)
         {
-            bool exist = Directory.Exists(_folderpath);
-            if (!exist)
+            if (!Directory.Exists(_folderpath))
             {
                 // 例外
                 throw new MessageException("指定のチャットログフォルダが存在しません");
@@ -36,9 +35,7 @@ namespace MHFSCV
             filepathList.Sort();
 
 
-            string targetFilepath = filepathList[filepathList.Count - 1];
-
-            return targetFilepath;
+            return filepathList[filepathList.Count - 1];
         }
 
         /// <summary>
@@ -47,8 +44,7 @@ namespace MHFSCV
         /// </summary>
         public static List<string> GetTargetFileAllLines(string _targetFilepath, MHFLogManage _mhfLogManage)
         {
-            bool exist = File.Exists(_targetFilepath);
-            if (!exist)
+            if (!File.Exists(_targetFilepath))
             {
                 // 例外
                 throw new MessageException("読み込み中のチャットログファイルが存在しません");
@@ -83,8 +79,7 @@ namespace MHFSCV
 
                             // For example, start count 10 on a 13-line file returns lines 11 to 13
                             // and sets the last count to 13.
-                            bool nowCountRigorFlag = nowStartCount < nowCount;
-                            if (nowCountRigorFlag)
+                            if (nowStartCount < nowCount)
                             {
                                 targetFileAllLines.Add(line);
                             }

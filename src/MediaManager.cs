@@ -84,8 +84,7 @@ namespace MHFSCV
             }
 
 
-            bool exist = File.Exists(configManager.ringtoneFile);
-            if (!exist)
+            if (!File.Exists(configManager.ringtoneFile))
             {
                 // 例外
                 throw new MessageException("指定された着信音ファイルが存在しません");
