@@ -407,7 +407,7 @@ namespace MHFSCV
                                 String logName = "";
                                 String logMessage = "";
                                 String logDateStr = "";
-                                int logType = 0;
+                                int logType = LogInfo.TYPE_A;
                                 Boolean myMessage = false;
 
                                 //個別行を取得
@@ -425,45 +425,40 @@ namespace MHFSCV
                                 logDateStr = oneLine.Substring(11, 19);
                                 // The channel markers are tested in the order A, F, G, Q, P, and the
                                 // first one found decides the type. So a line holding two markers
-                                // takes the earlier type in this chain. A line with none becomes type
-                                // 5. The numbers 0 to 5 map to typeA, typeF, typeG, typeQ, typeP and
-                                // typeW in every switch below.
-                                int logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_A, StringComparison.Ordinal);
-                                if (logTypeCountFill >= 0)
+                                // takes the earlier type in this chain. A line with none becomes
+                                // TYPE_W. The types map to typeA, typeF, typeG, typeQ, typeP and typeW
+                                // in every switch below.
+                                if (oneLine.IndexOf(ChatType.TYPE_A, StringComparison.Ordinal) >= 0)
                                 {
-                                    logType = 0;
+                                    logType = LogInfo.TYPE_A;
                                 }
                                 else
                                 {
-                                    logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_F, StringComparison.Ordinal);
-                                    if (logTypeCountFill >= 0)
+                                    if (oneLine.IndexOf(ChatType.TYPE_F, StringComparison.Ordinal) >= 0)
                                     {
-                                        logType = 1;
+                                        logType = LogInfo.TYPE_F;
                                     }
                                     else
                                     {
-                                        logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_G, StringComparison.Ordinal);
-                                        if (logTypeCountFill >= 0)
+                                        if (oneLine.IndexOf(ChatType.TYPE_G, StringComparison.Ordinal) >= 0)
                                         {
-                                            logType = 2;
+                                            logType = LogInfo.TYPE_G;
                                         }
                                         else
                                         {
-                                            logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_Q, StringComparison.Ordinal);
-                                            if (logTypeCountFill >= 0)
+                                            if (oneLine.IndexOf(ChatType.TYPE_Q, StringComparison.Ordinal) >= 0)
                                             {
-                                                logType = 3;
+                                                logType = LogInfo.TYPE_Q;
                                             }
                                             else
                                             {
-                                                logTypeCountFill = oneLine.IndexOf(ChatType.TYPE_P, StringComparison.Ordinal);
-                                                if (logTypeCountFill >= 0)
+                                                if (oneLine.IndexOf(ChatType.TYPE_P, StringComparison.Ordinal) >= 0)
                                                 {
-                                                    logType = 4;
+                                                    logType = LogInfo.TYPE_P;
                                                 }
                                                 else
                                                 {
-                                                    logType = 5;
+                                                    logType = LogInfo.TYPE_W;
                                                 }
                                             }
                                         }
@@ -525,22 +520,22 @@ namespace MHFSCV
                                     // depends only on the add checkboxes, not on the speaker.
                                     switch (logType)
                                     {
-                                        case 0:
+                                        case LogInfo.TYPE_A:
                                             listTypeResult = listChatState.typeA;
                                             break;
-                                        case 1:
+                                        case LogInfo.TYPE_F:
                                             listTypeResult = listChatState.typeF;
                                             break;
-                                        case 2:
+                                        case LogInfo.TYPE_G:
                                             listTypeResult = listChatState.typeG;
                                             break;
-                                        case 3:
+                                        case LogInfo.TYPE_Q:
                                             listTypeResult = listChatState.typeQ;
                                             break;
-                                        case 4:
+                                        case LogInfo.TYPE_P:
                                             listTypeResult = listChatState.typeP;
                                             break;
-                                        case 5:
+                                        case LogInfo.TYPE_W:
                                             listTypeResult = listChatState.typeW;
                                             break;
                                         default:
@@ -560,22 +555,22 @@ namespace MHFSCV
                                         //着信音のチェック
                                         switch (logType)
                                         {
-                                            case 0:
+                                            case LogInfo.TYPE_A:
                                                 ringtoneTypeRusult = listRingState.typeA;
                                                 break;
-                                            case 1:
+                                            case LogInfo.TYPE_F:
                                                 ringtoneTypeRusult = listRingState.typeF;
                                                 break;
-                                            case 2:
+                                            case LogInfo.TYPE_G:
                                                 ringtoneTypeRusult = listRingState.typeG;
                                                 break;
-                                            case 3:
+                                            case LogInfo.TYPE_Q:
                                                 ringtoneTypeRusult = listRingState.typeQ;
                                                 break;
-                                            case 4:
+                                            case LogInfo.TYPE_P:
                                                 ringtoneTypeRusult = listRingState.typeP;
                                                 break;
-                                            case 5:
+                                            case LogInfo.TYPE_W:
                                                 ringtoneTypeRusult = listRingState.typeW;
                                                 break;
                                             default:
@@ -621,8 +616,7 @@ namespace MHFSCV
                                                 //+
                                                 foreach (String plusKey in keyInfo.plusList)
                                                 {
-                                                    logTypeCountFill = logMessage.IndexOf(plusKey, StringComparison.Ordinal);
-                                                    if (logTypeCountFill >= 0)
+                                                    if (logMessage.IndexOf(plusKey, StringComparison.Ordinal) >= 0)
                                                     {
                                                         keyResult = true;
                                                         if (keyInfo.checkType)
@@ -649,8 +643,7 @@ namespace MHFSCV
                                                         //-のチェック
                                                         foreach (String minusKey in keyInfo.minusList)
                                                         {
-                                                            logTypeCountFill = logMessage.IndexOf(minusKey, StringComparison.Ordinal);
-                                                            if (logTypeCountFill >= 0)
+                                                            if (logMessage.IndexOf(minusKey, StringComparison.Ordinal) >= 0)
                                                             {
                                                                 keyResult = false;
                                                                 break;
@@ -1094,22 +1087,22 @@ namespace MHFSCV
             SolidColorBrush fontColorBrush;
             switch (_listInfo.type)
             {
-                case 0:
+                case ListInfo.TYPE_A:
                     fontColorBrush = configManager.listFontColorBrushA;
                     break;
-                case 1:
+                case ListInfo.TYPE_F:
                     fontColorBrush = configManager.listFontColorBrushF;
                     break;
-                case 2:
+                case ListInfo.TYPE_G:
                     fontColorBrush = configManager.listFontColorBrushG;
                     break;
-                case 3:
+                case ListInfo.TYPE_Q:
                     fontColorBrush = configManager.listFontColorBrushQ;
                     break;
-                case 4:
+                case ListInfo.TYPE_P:
                     fontColorBrush = configManager.listFontColorBrushP;
                     break;
-                case 5:
+                case ListInfo.TYPE_W:
                     fontColorBrush = configManager.listFontColorBrushW;
                     break;
                 default:
