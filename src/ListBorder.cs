@@ -40,11 +40,11 @@ namespace MHFSCV
             this.Child = listDock;
 
             // 自項目を生成
-            this.makeDateField((("HH:mm:ss").Length+1), "HH:mm:ss");
+            this.makeDateField("HH:mm:ss".Length + 1, "HH:mm:ss");
             this.makeNameField(12);
 
             // 最終入力項目
-            this.makeMessageField2();
+            this.makeWrappedMessageField();
         }
 
         /// <summary>
@@ -56,13 +56,13 @@ namespace MHFSCV
             string text = this.listInfo.logInfo.date.ToString(_format);
             // Shift_JIS counts full-width characters as two bytes, so the byte count can be larger
             // than the character count.
-            int ms = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(text);
+            int byteCount = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(text);
 
-            int padlen = _maxLen - ms;
+            int padlen = _maxLen - byteCount;
             //パディング左詰め
             if (padlen > 0)
             {
-                string dammyname = text.PadRight(padlen);
+                string paddedText = text.PadRight(padlen);
             }
 
             Label dateLabel = new Label();
@@ -84,13 +84,13 @@ namespace MHFSCV
         {
             string text = this.listInfo.logInfo.name;
             // A null name throws here.
-            int ms = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(this.listInfo.logInfo.name);
+            int byteCount = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(this.listInfo.logInfo.name);
 
-            int padlen = _maxLen - ms;
+            int padlen = _maxLen - byteCount;
             //パディング左詰め
             if (padlen > 0)
             {
-                string dammyname = text.PadRight(padlen);
+                string paddedText = text.PadRight(padlen);
             }
 
             Label nameLabel = new Label();
@@ -108,7 +108,7 @@ namespace MHFSCV
 
         /// <summary>
         /// The unwrapped Label version of the message field; the constructor uses
-        /// makeMessageField2.
+        /// makeWrappedMessageField.
         /// </summary>
         private void makeMessageField()
         {
@@ -127,7 +127,7 @@ namespace MHFSCV
         /// <summary>
         /// Added last so the DockPanel gives it the remaining width, which lets the text wrap.
         /// </summary>
-        private void makeMessageField2()
+        private void makeWrappedMessageField()
         {
             TextBlock messageTextBlock = new TextBlock();
             messageTextBlock.Text = this.listInfo.logInfo.message;

@@ -253,12 +253,12 @@ namespace MHFSCV
                         this.logFileExist = true;
 
                         //監視メッセージ
-                        setSystmMessage("対象のファイルを補足しました");
+                        setSystemMessage("対象のファイルを補足しました");
 
                     }
                     catch (MessageException e)
                     {
-                        setSystmMessage(e.Message);
+                        setSystemMessage(e.Message);
                         return;
                     }
                 }
@@ -312,7 +312,7 @@ namespace MHFSCV
                     // Clearing the flag sends the worker thread into its 30-second
                     // retry-and-reload path on the next loop.
                     logFileExist = false;
-                    setSystmMessage(e.Message);
+                    setSystemMessage(e.Message);
                     return;
                 }
 
@@ -480,22 +480,22 @@ namespace MHFSCV
                                 if (secondLine.Length <= 0 || string.Compare("【", secondLine.Substring(0, 1)) != 0 || string.Compare("】", secondLine.Substring(secondLine.Length - 1, 1)) != 0)
                                 {
                                     //メッセージと判定
-                                    int logOneByteChar = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(secondLine);
-                                    if (logOneByteChar < 16)
+                                    int logByteCount = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(secondLine);
+                                    if (logByteCount < 16)
                                     {
                                         //最小単位が16byte
                                         continue;
                                     }
 
                                     //発言元の名前と発言を抽出
-                                    int countFill = secondLine.IndexOf(" > ", StringComparison.Ordinal);
-                                    if (countFill < 0)
+                                    int nameSeparatorIndex = secondLine.IndexOf(" > ", StringComparison.Ordinal);
+                                    if (nameSeparatorIndex < 0)
                                     {
                                         //名前の区切りがない行は発言ではない
                                         continue;
                                     }
-                                    logName = secondLine.Substring(0, countFill).TrimEnd(' ');
-                                    logMessage = secondLine.Substring(countFill + 3).Trim(' ');
+                                    logName = secondLine.Substring(0, nameSeparatorIndex).TrimEnd(' ');
+                                    logMessage = secondLine.Substring(nameSeparatorIndex + 3).Trim(' ');
 
                                     //自分のコメントかチェックする
                                     for (int j = 0; j < mynameArray.Length; j++)
@@ -544,7 +544,7 @@ namespace MHFSCV
                                     }
 
                                     //着信音の状態初期化
-                                    Boolean ringtoneTypeRusult = false;
+                                    Boolean ringtoneTypeResult = false;
                                     Boolean keyResult = false;
                                     Boolean protectResult = false;
 
@@ -556,25 +556,25 @@ namespace MHFSCV
                                         switch (logType)
                                         {
                                             case LogInfo.TYPE_A:
-                                                ringtoneTypeRusult = listRingState.typeA;
+                                                ringtoneTypeResult = listRingState.typeA;
                                                 break;
                                             case LogInfo.TYPE_F:
-                                                ringtoneTypeRusult = listRingState.typeF;
+                                                ringtoneTypeResult = listRingState.typeF;
                                                 break;
                                             case LogInfo.TYPE_G:
-                                                ringtoneTypeRusult = listRingState.typeG;
+                                                ringtoneTypeResult = listRingState.typeG;
                                                 break;
                                             case LogInfo.TYPE_Q:
-                                                ringtoneTypeRusult = listRingState.typeQ;
+                                                ringtoneTypeResult = listRingState.typeQ;
                                                 break;
                                             case LogInfo.TYPE_P:
-                                                ringtoneTypeRusult = listRingState.typeP;
+                                                ringtoneTypeResult = listRingState.typeP;
                                                 break;
                                             case LogInfo.TYPE_W:
-                                                ringtoneTypeRusult = listRingState.typeW;
+                                                ringtoneTypeResult = listRingState.typeW;
                                                 break;
                                             default:
-                                                ringtoneTypeRusult = listRingState.typeA;
+                                                ringtoneTypeResult = listRingState.typeA;
                                                 break;
                                         }
 
@@ -665,7 +665,7 @@ namespace MHFSCV
                                             //キーワードマッチしていて追加条件が有効だったら、着信音条件を満たす
                                             if (keyResult && listRingState.typeK)
                                             {
-                                                ringtoneTypeRusult = true;
+                                                ringtoneTypeResult = true;
                                             }
 
                                         }
@@ -680,7 +680,7 @@ namespace MHFSCV
                                         if (!listRingStateMute)
                                         {
                                             //着信音が満たされたら
-                                            if (ringtoneTypeRusult)
+                                            if (ringtoneTypeResult)
                                             {
 
                                                 //着信時の処理
@@ -742,7 +742,7 @@ namespace MHFSCV
             String funcName = "btnReload_Click";
 
             //監視メッセージ
-            setSystmMessage("チャットログファイルのリロードを行います");
+            setSystemMessage("チャットログファイルのリロードを行います");
 
             try
             {
@@ -775,7 +775,7 @@ namespace MHFSCV
                 //未設定時は無効にする
                 if (configManager.ringtoneFile == null || configManager.ringtoneFile.Length == 0)
                 {
-                    setSystmMessage("着信音ファイルが未設定のため設定できません");
+                    setSystemMessage("着信音ファイルが未設定のため設定できません");
                     return;
                 }
                 listRingStateMute = false;
@@ -826,7 +826,7 @@ namespace MHFSCV
             settingWindow.ShowDialog();
 
             //監視フォルダの変更時は再取得を行う
-            if (settingWindow.chengeTargetFolder)
+            if (settingWindow.changeTargetFolder)
             {
                 // The reload button's handler posts the same message, and it shows an error that
                 // resetMHFLogManage rethrows and closes, instead of leaving it uncaught.
@@ -834,7 +834,7 @@ namespace MHFSCV
             }
 
             //自分の名前初期設定
-            if (settingWindow.chengeMyNames)
+            if (settingWindow.changeMyNames)
             {
                 mynameArray = configManager.mynames.Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < mynameArray.Length; i++)
@@ -847,10 +847,10 @@ namespace MHFSCV
 
 
         /// <summary>
-        /// setSystmMessage(システムメッセージの定型化メソッド)
+        /// setSystemMessage(システムメッセージの定型化メソッド)
         /// </summary>
         /// <param name="_message"></param>
-        public void setSystmMessage(String _message)
+        public void setSystemMessage(String _message)
         {
             SysInfo sysInfo = new SysInfo();
             sysInfo.message = _message;
@@ -945,7 +945,7 @@ namespace MHFSCV
             }
             catch (MessageException e)
             {
-                setSystmMessage(e.Message);
+                setSystemMessage(e.Message);
             }
         }
 
@@ -1007,7 +1007,7 @@ namespace MHFSCV
             String funcName = "GetNewSystemMessageTop";
 
             //とりあえず初期値を取得しておく
-            double InitPointHaightInit = _initTop;
+            double newTop = _initTop;
 
             try
             {
@@ -1022,7 +1022,7 @@ namespace MHFSCV
                     Label endLabel = (Label)uc[labelcount - 2];
                     double endLabelPointTop = Canvas.GetTop(endLabel);
                     double endLabelPointHaight = endLabelPointTop + endLabel.ActualHeight;
-                    InitPointHaightInit = endLabelPointHaight;
+                    newTop = endLabelPointHaight;
                 }
             }
             catch (Exception ex)
@@ -1036,7 +1036,7 @@ namespace MHFSCV
                 processErrorClose();
             }
 
-            return InitPointHaightInit;
+            return newTop;
 
         }
 
@@ -1165,7 +1165,7 @@ namespace MHFSCV
                     //削除リスト作成
                     List<ListBorder> removeListBorderList = new List<ListBorder>();
 
-                    Boolean reWeekProtectCheckFlag = false;
+                    Boolean removeTargetFound = false;
                     for (int rowNo = 0; rowNo < rowCount; rowNo++)
                     {
 
@@ -1177,27 +1177,27 @@ namespace MHFSCV
                         {
                             if (listBorder.protectState)
                             {
-                                reWeekProtectCheckFlag = false;
+                                removeTargetFound = false;
                             }
                             else
                             {
-                                reWeekProtectCheckFlag = true;
+                                removeTargetFound = true;
                                 removeListBorderList.Add(listBorder);
                             }
                         }
-                        else if (reWeekProtectCheckFlag)
+                        else if (removeTargetFound)
                         {
-                            reWeekProtectCheckFlag = true;
+                            removeTargetFound = true;
                         }
                         else
                         {
                             if (listBorder.protectState)
                             {
-                                reWeekProtectCheckFlag = false;
+                                removeTargetFound = false;
                             }
                             else
                             {
-                                reWeekProtectCheckFlag = true;
+                                removeTargetFound = true;
                                 removeListBorderList.Add(listBorder);
                             }
                         }
@@ -1250,16 +1250,16 @@ namespace MHFSCV
                     if (newListHeight > 0)
                     {
                         //現在の位置と
-                        double sa = newListHeight - oldListHeight;
+                        double heightIncrease = newListHeight - oldListHeight;
 
                         // The offset is moved by as much as the scrollable height grew. The
                         // distance from the bottom is kept. Example: scrollable height 200 at
                         // offset 200 grows to 230, and the offset becomes 230, so the newest row
                         // stays in view.
-                        if (sa > 0)
+                        if (heightIncrease > 0)
                         {
                             //スクロール位置を下げる
-                            listScrollViewer.ScrollToVerticalOffset(newListDistance + sa);
+                            listScrollViewer.ScrollToVerticalOffset(newListDistance + heightIncrease);
                         }
                     }
 

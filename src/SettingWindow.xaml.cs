@@ -15,8 +15,8 @@ namespace MHFSCV
         /// <summary>
         /// Flags the caller can read after the dialog closes to see what changed.
         /// </summary>
-        public bool chengeTargetFolder = false;
-        public bool chengeMyNames = false;
+        public bool changeTargetFolder = false;
+        public bool changeMyNames = false;
 
         public SettingWindow(ConfigManager _configManager)
 		{
@@ -31,10 +31,10 @@ namespace MHFSCV
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Setting Text here fires textBoxMyNames_TextChanged, so chengeMyNames is cleared again
+            // Setting Text here fires textBoxMyNames_TextChanged, so changeMyNames is cleared again
             // and only the user's edits set it.
             textBoxMyNames.Text = this.configManager.mynames;
-            this.chengeMyNames = false;
+            this.changeMyNames = false;
             textBoxChatLogFolder.Text = this.configManager.targetFolder;
             textBoxRingtoneFile.Text = this.configManager.ringtoneFile;
             textBoxRingtoneInterval.Text = configManager.ringtoneInterval.ToString();
@@ -49,7 +49,7 @@ namespace MHFSCV
             this.configManager.mynames = this.textBoxMyNames.Text;
 
             // Set on save when the folder differs, whether it was typed or picked in the dialog.
-            this.chengeTargetFolder = this.configManager.targetFolder != this.textBoxChatLogFolder.Text;
+            this.changeTargetFolder = this.configManager.targetFolder != this.textBoxChatLogFolder.Text;
             this.configManager.targetFolder = this.textBoxChatLogFolder.Text;
             this.configManager.ringtoneFile = this.textBoxRingtoneFile.Text;
             int ringtoneInterval;
@@ -100,23 +100,23 @@ namespace MHFSCV
         private void buttonRingtoneFile_Click(object sender, RoutedEventArgs e)
         {
             //OpenFileDialogクラスのインスタンスを作成
-            var fbd = new System.Windows.Forms.OpenFileDialog();
+            var ofd = new System.Windows.Forms.OpenFileDialog();
 
             //[ファイルの種類]ボックスに表示されるフィルタを設定
-            fbd.Filter = "wavファイル(*.wav)|*.wav";
+            ofd.Filter = "wavファイル(*.wav)|*.wav";
             //ダイアログのタイトルを設定
-            fbd.Title = "着信音に設定するファイルを選択してください";
+            ofd.Title = "着信音に設定するファイルを選択してください";
             //ダイアログを閉じる前に現在のディレクトリを復元する
-            fbd.RestoreDirectory = true;
+            ofd.RestoreDirectory = true;
 
             //ダイアログを表示する
-            System.Windows.Forms.DialogResult result = fbd.ShowDialog();
+            System.Windows.Forms.DialogResult result = ofd.ShowDialog();
 
             //OKボタンがクリックされたとき
             if (result == System.Windows.Forms.DialogResult.OK)
             {
                 //選択されたファイルを表示する
-                this.textBoxRingtoneFile.Text = fbd.FileName;
+                this.textBoxRingtoneFile.Text = ofd.FileName;
             }
         }
 
@@ -125,7 +125,7 @@ namespace MHFSCV
         /// </summary>
         private void textBoxMyNames_TextChanged(object sender, TextChangedEventArgs e)
         {
-            this.chengeMyNames = true;
+            this.changeMyNames = true;
         }
 
         /// <summary>
