@@ -108,8 +108,7 @@ namespace MHFSCV
                 resizeLabel.Cursor = Cursors.Hand;
 
                 //システム枠のマージン
-                Thickness initMargin = new Thickness(0, 0, 0, 0);
-                SystemCanvas.Margin = initMargin;
+                SystemCanvas.Margin = new Thickness(0, 0, 0, 0);
 
                 //キーワードリスト初期化
                 keyInfoList = new List<KeyInfo>();
@@ -238,8 +237,7 @@ namespace MHFSCV
                         }
 
                         //対象ファイル取得
-                        String targetFilepath = LogFileAccess.GetTargetFilePath(configManager.targetFolder, configManager.targetPattern);
-                        this.targetFilepath = targetFilepath;
+                        this.targetFilepath = LogFileAccess.GetTargetFilePath(configManager.targetFolder, configManager.targetPattern);
 
                         //チャットログ管理クラスの再作成
                         MHFLogManage newLogManage = new MHFLogManage();          
@@ -297,13 +295,11 @@ namespace MHFSCV
                 try
                 {
 
-                    //チャットログ管理クラスの再作成
-                    MHFLogManage newLogManage = mhfLogManage;
+                    //チャットログ管理の更新
                     // The same manager object is reused. Moving the start count to the last count
                     // read makes the next read return only lines added since the previous pass.
-                    newLogManage.targetAllStartCount = mhfLogManage.targetAllLastCount;
-                    newLogManage.targetAllLines = LogFileAccess.GetTargetFileAllLines(targetFilepath, mhfLogManage);
-                    mhfLogManage = newLogManage;
+                    mhfLogManage.targetAllStartCount = mhfLogManage.targetAllLastCount;
+                    mhfLogManage.targetAllLines = LogFileAccess.GetTargetFileAllLines(targetFilepath, mhfLogManage);
 
 
                 }
@@ -1020,9 +1016,7 @@ namespace MHFSCV
                     // at count minus 2. UpdateLayout was called earlier so that ActualHeight is
                     // set.
                     Label endLabel = (Label)uc[labelcount - 2];
-                    double endLabelPointTop = Canvas.GetTop(endLabel);
-                    double endLabelPointHaight = endLabelPointTop + endLabel.ActualHeight;
-                    newTop = endLabelPointHaight;
+                    newTop = Canvas.GetTop(endLabel) + endLabel.ActualHeight;
                 }
             }
             catch (Exception ex)
@@ -1455,12 +1449,10 @@ namespace MHFSCV
             if (titleDragState)
             {
                 Point position = Mouse.GetPosition(this);
-                Double top = Top;
-                Double left = Left;
                 // The window moves by the pointer's change relative to the window, measured from
                 // the grab point. The same spot of the bar stays under the cursor.
-                Top = top + (position.Y - titleDragOffset.Y);
-                Left = left + (position.X - titleDragOffset.X);
+                Top += position.Y - titleDragOffset.Y;
+                Left += position.X - titleDragOffset.X;
             }
         }
 
@@ -1593,7 +1585,7 @@ namespace MHFSCV
             keyInfo.MouseDown += new MouseButtonEventHandler(keyInfo_MouseDown);
             keyInfo.keyword = keyString;
 
-            //WrarPanelの配置
+            //WrapPanelの配置
             WrapPanel panel = new WrapPanel();
 
             //CheckType
@@ -1719,9 +1711,8 @@ namespace MHFSCV
                 {
                     return;
                 }
-                int lastIndex = keyInfoList.Count - 1;
-                KeyInfo keyInfo = keyInfoList[lastIndex];
-                UIElementCollection uc = (UIElementCollection)wrapPanelKeyword.Children;
+                KeyInfo keyInfo = keyInfoList[keyInfoList.Count - 1];
+                UIElementCollection uc = wrapPanelKeyword.Children;
                 uc.Remove(keyInfo);
                 keyInfoList.Remove(keyInfo);
                 tbListChatKeyword.Text = keyInfo.keyword;
@@ -1739,7 +1730,7 @@ namespace MHFSCV
             lock (keyInfoList)
             {
                 KeyInfo keyInfo = (KeyInfo)sender;
-                UIElementCollection uc = (UIElementCollection)wrapPanelKeyword.Children;
+                UIElementCollection uc = wrapPanelKeyword.Children;
                 uc.Remove(keyInfo);
                 keyInfoList.Remove(keyInfo);
                 tbListChatKeyword.Text = keyInfo.keyword;
@@ -1771,9 +1762,7 @@ namespace MHFSCV
                         // An empty box adds nothing.
                         if (keyString != null && keyString.Length > 0)
                         {
-                            Boolean _checkType = cbListChatKeyCheck.IsChecked.Value;
-                            Boolean _protectType = cbListChatKeyProtect.IsChecked.Value;
-                            addKeyword(keyString, _checkType, _protectType);
+                            addKeyword(keyString, cbListChatKeyCheck.IsChecked.Value, cbListChatKeyProtect.IsChecked.Value);
                         }
                     }
                     break;
@@ -1851,11 +1840,10 @@ namespace MHFSCV
             }
 
             resizeDragState = true;
-            Point ms = Mouse.GetPosition(this);
+            Point position = Mouse.GetPosition(this);
             // The offset is the distance from the pointer to the window's right and bottom edges.
             // Example: width 360 with the pointer at x 350 gives 10.
-            Point mo = new Point(this.Width - ms.X, this.Height - ms.Y);
-            resizeDragOffset = mo;
+            resizeDragOffset = new Point(this.Width - position.X, this.Height - position.Y);
             _element.CaptureMouse();
 
         }
@@ -1881,10 +1869,10 @@ namespace MHFSCV
                 return;
             }
 
-            Point mt = Mouse.GetPosition(this);
+            Point position = Mouse.GetPosition(this);
 
-            double newHeight = mt.Y + resizeDragOffset.Y;
-            double newWidth = mt.X + resizeDragOffset.X;
+            double newHeight = position.Y + resizeDragOffset.Y;
+            double newWidth = position.X + resizeDragOffset.X;
 
             // These limits match MinHeight 280 and MinWidth 320 in the XAML. A size at or below a
             // limit is ignored, not clamped.

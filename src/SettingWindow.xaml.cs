@@ -134,9 +134,8 @@ namespace MHFSCV
         /// </summary>
         private void textBoxRingtoneInterval_TextChanged(object sender, TextChangedEventArgs e)
         {
-            string message = this.textBoxRingtoneInterval.Text;
             int value;
-            if(!int.TryParse(message, out value))
+            if(!int.TryParse(this.textBoxRingtoneInterval.Text, out value))
             {
                 this.textBoxRingtoneInterval.Text = configManager.ringtoneInterval.ToString();
             }
@@ -144,9 +143,8 @@ namespace MHFSCV
 
         private void textBoxListMaxCount_TextChanged(object sender, TextChangedEventArgs e)
         {
-            string message = this.textBoxListMaxCount.Text;
             int value;
-            if (!int.TryParse(message, out value))
+            if (!int.TryParse(this.textBoxListMaxCount.Text, out value))
             {
                 this.textBoxListMaxCount.Text = configManager.listMaxCount.ToString();
             }
